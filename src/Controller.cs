@@ -999,7 +999,7 @@ namespace Danger
 
             if (s < 1)
             {
-                return "0:00";
+                return (Time - s) / 3600 + ":00";
             }
             else
             {

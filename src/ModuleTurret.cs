@@ -65,7 +65,7 @@ namespace Danger
                 float depth = this.depth - 0.02f - 0.01f + Math.Abs(position.Y) / 100000000;
 
                 animations[animationIndex].Draw(SpriteBatch, position, Color.White, 0, 1, depth, false);
-                animations[2].Draw(SpriteBatch, position, Color.White, 0, 1, depth - 0.01f);
+                animations[2].Draw(SpriteBatch, position, Color.White, 0, 1, depth - 0.01f, false);
                 if (isClipped)
                 {
                     // Unlike the base glow, this scale is clamped to 0..1 so fast downward
