@@ -47,6 +47,11 @@ namespace Danger.Tests
             return Get<T>(Game, Name);
         }
 
+        public List<Module> Modules { get { return Get<List<Module>>("modules"); } }
+        public List<Hittable> Hittables { get { return Get<List<Hittable>>("hittables"); } }
+        public List<Projectile> Projectiles { get { return Get<List<Projectile>>("projectiles"); } }
+        public List<Sprite> Sprites { get { return Get<List<Sprite>>("sprites"); } }
+
         public void Frames(int Count, bool Draw = false)
         {
             for (int i = 0; i < Count; i++)

@@ -22,10 +22,6 @@ namespace Danger.Tests
         }
 
         Pilot Pilot { get { return game.Get<Pilot>("pilot"); } }
-        List<Module> Modules { get { return game.Get<List<Module>>("modules"); } }
-        List<Hittable> Hittables { get { return game.Get<List<Hittable>>("hittables"); } }
-        List<Projectile> Projectiles { get { return game.Get<List<Projectile>>("projectiles"); } }
-        List<Sprite> Sprites { get { return game.Get<List<Sprite>>("sprites"); } }
         Animation Face { get { return game.Get<Animation>("astronautFaces"); } }
 
         [Fact]
@@ -52,8 +48,8 @@ namespace Danger.Tests
             game.Launch();
 
             Assert.True(game.Get<bool>("isStarted"));
-            Assert.Equal(4, Modules.Count(m => m.IsClipped && m.IsLive));
-            Assert.Equal(2, Modules.OfType<ModuleTurret>().Count());
+            Assert.Equal(4, game.Modules.Count(m => m.IsClipped && m.IsLive));
+            Assert.Equal(2, game.Modules.OfType<ModuleTurret>().Count());
             int survived = Controller.timeSurvived;
             int left = Pilot.totalTimeLeft;
             game.Frames(60);
@@ -77,11 +73,11 @@ namespace Danger.Tests
 
             game.Hold(Keys.Left, 60);
             Assert.Equal(0f, Pilot.Velocity.X);
-            Assert.Equal(-272, Modules.Where(m => m.IsLive).Min(m => m.Position.X));
+            Assert.Equal(-272, game.Modules.Where(m => m.IsLive).Min(m => m.Position.X));
 
             game.Hold(Keys.Down, 120);
             Assert.Equal(0f, Pilot.Velocity.Y);
-            Assert.Equal(camera.Position.Y + 400, Modules.Where(m => m.IsLive).Max(m => m.Rectangle.Bottom));
+            Assert.Equal(camera.Position.Y + 400, game.Modules.Where(m => m.IsLive).Max(m => m.Rectangle.Bottom));
         }
 
         [Fact]
@@ -90,8 +86,8 @@ namespace Danger.Tests
             game.Launch(2); // a run whose cockpit outlives the turrets
             game.Frames(20);
 
-            List<Projectile> old = Projectiles.ToList();
-            Func<int> shots = () => Projectiles.Count(p => p.IsFriendly && !old.Contains(p));
+            List<Projectile> old = game.Projectiles.ToList();
+            Func<int> shots = () => game.Projectiles.Count(p => p.IsFriendly && !old.Contains(p));
             game.Hold(Keys.X, 1);
             Assert.Equal(2, shots());
             game.Hold(Keys.X, 9);
@@ -102,7 +98,7 @@ namespace Danger.Tests
             for (int i = 0; i < 4000 && Pilot.TurretCount > 0 && Pilot.IsActive; i++) game.Hold(Keys.X, 1);
             Assert.True(Pilot.IsActive);
             game.Frames(20);
-            old = Projectiles.ToList();
+            old = game.Projectiles.ToList();
             game.Hold(Keys.X, 1);
             Assert.Equal(1, shots());
             Assert.Equal(3, Face.ImageIndex);
@@ -117,15 +113,15 @@ namespace Danger.Tests
         {
             game.Launch();
 
-            List<Enemy> group = Hittables.Where(h => h.GetType() == typeof(Enemy)).Cast<Enemy>().ToList();
+            List<Enemy> group = game.Hittables.Where(h => h.GetType() == typeof(Enemy)).Cast<Enemy>().ToList();
             Assert.Equal(3, group.Count);
             Assert.All(group, e => Assert.Equal(208f, Math.Abs(e.Position.X)));
-            Assert.Contains(Hittables, h => h is EnemyWave);
+            Assert.Contains(game.Hittables, h => h is EnemyWave);
 
             game.Hold(Keys.X, 1800);
             Assert.True(game.Get<bool>("isStarted"));
             Assert.Equal(1, game.Get<int>("difficulty"));
-            Assert.Contains(Sprites, s => s is Background && s.Position.Y < -800);
+            Assert.Contains(game.Sprites, s => s is Background && s.Position.Y < -800);
         }
 
         [Fact]
@@ -133,9 +129,9 @@ namespace Danger.Tests
         {
             game.Launch();
             game.Frames(60); // the group scrolls into view
-            Enemy enemy = Hittables.OfType<Enemy>().First();
+            Enemy enemy = game.Hittables.OfType<Enemy>().First();
             Animation[] turret = game.Get<Animation[]>("turretAnimations");
-            int projectiles = Projectiles.Count;
+            int projectiles = game.Projectiles.Count;
 
             for (int i = 0; i < 3; i++)
             {
@@ -147,26 +143,26 @@ namespace Danger.Tests
             }
 
             Assert.False(enemy.IsActive);
-            Assert.DoesNotContain(enemy, Hittables);
+            Assert.DoesNotContain(enemy, game.Hittables);
             Assert.Equal(1, Controller.enemiesKilled);
-            Assert.Equal(projectiles + 3, Projectiles.Count); // three orbs
+            Assert.Equal(projectiles + 3, game.Projectiles.Count); // three orbs
         }
 
         [Fact]
         public void OrbsAddTimeAndDriftingPartsClipOn()
         {
             game.Launch();
-            Module cockpit = Modules[0];
+            Module cockpit = game.Modules[0];
             Animation[] orb = { game.Get<Animation>("animationProjectile2"), game.Get<Animation>("animationCollect") };
             int decay = cockpit.Decay;
 
             game.Game.AddProjectile(new Projectile(orb, cockpit.Position + new Vector2(8), Vector2.Zero, -60));
             game.Frames(1);
             Assert.Equal(decay - 1 + 60, cockpit.Decay);
-            Assert.Contains(Sprites, s => s.Animation == Controller.animationPlusTime);
+            Assert.Contains(game.Sprites, s => s.Animation == Controller.animationPlusTime);
 
             game.Game.AddRandomModule(cockpit.Position + new Vector2(5, -100), new Vector2(0, 1));
-            Module part = Modules.Last();
+            Module part = game.Modules.Last();
             for (int i = 0; i < 60 && !part.IsClipped; i++) game.Frames(1);
             Assert.True(part.IsClipped);
             Assert.Equal(new Vector2(0, -32), part.Offset);
@@ -177,24 +173,24 @@ namespace Danger.Tests
         public void PartsDecayRamAndBreak()
         {
             game.Launch();
-            int[] decays = Modules.Select(m => m.Decay).ToArray();
+            int[] decays = game.Modules.Select(m => m.Decay).ToArray();
             game.Frames(10);
-            Assert.Equal(decays.Select(d => d - 10), Modules.Select(m => m.Decay));
+            Assert.Equal(decays.Select(d => d - 10), game.Modules.Select(m => m.Decay));
             Assert.Equal("0:59", Pilot.TimeLeft()); // the cockpit's 3590 frames
 
-            Enemy enemy = Hittables.First(h => h.GetType() == typeof(Enemy)) as Enemy;
+            Enemy enemy = game.Hittables.First(h => h.GetType() == typeof(Enemy)) as Enemy;
             Keys side = enemy.Position.X > 0 ? Keys.Right : Keys.Left;
-            int total = Modules.Sum(m => m.Decay);
+            int total = game.Modules.Sum(m => m.Decay);
             game.Hold(side, 60);
             for (int i = 0; i < 600 && enemy.IsActive; i++) game.Hold(Keys.Up, 1);
             Assert.False(enemy.IsActive);
-            Assert.True(Modules.Sum(m => m.Decay) < total - 5 * 10 * 60);
+            Assert.True(game.Modules.Sum(m => m.Decay) < total - 5 * 10 * 60);
             Assert.True(GameFixture.Get<int>(game.Get<Camera>("camera"), "timeSpan") > 0);
 
-            for (int i = 0; i < 1000 && Modules.All(m => m.IsLive); i++) game.Frames(1);
-            Module broken = Modules.First(m => !m.IsLive);
+            for (int i = 0; i < 1000 && game.Modules.All(m => m.IsLive); i++) game.Frames(1);
+            Module broken = game.Modules.First(m => !m.IsLive);
             Assert.Equal(1, Face.ImageIndex);
-            Assert.All(GameFixture.Get<List<Particle>>(broken, "deathParticles"), p => Assert.Contains(p, Sprites));
+            Assert.All(GameFixture.Get<List<Particle>>(broken, "deathParticles"), p => Assert.Contains(p, game.Sprites));
         }
 
         [Fact]
@@ -259,7 +255,7 @@ namespace Danger.Tests
             Assert.True(game.Get<bool>("isStarted"));
             Assert.Equal(0, Controller.enemiesKilled);
             Assert.Equal(0, Controller.modulesCollected);
-            Assert.Equal(4, Modules.Count);
+            Assert.Equal(4, game.Modules.Count);
         }
 
         [Fact]

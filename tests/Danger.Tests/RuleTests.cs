@@ -25,9 +25,6 @@ namespace Danger.Tests
             game = Fixture;
         }
 
-        List<Module> Modules { get { return game.Get<List<Module>>("modules"); } }
-        List<Projectile> Projectiles { get { return game.Get<List<Projectile>>("projectiles"); } }
-        List<Sprite> Sprites { get { return game.Get<List<Sprite>>("sprites"); } }
         Animation[] Body { get { return game.Get<Animation[]>("bodyAnimations"); } }
 
         void Step(List<Module> Parts)
@@ -52,12 +49,12 @@ namespace Danger.Tests
             spent.Damage(0);
             Assert.False(spent.IsActive);
 
-            int sprites = Sprites.Count;
+            int sprites = game.Sprites.Count;
             rock.Damage(-60, game.Game);
-            Assert.Equal(sprites, Sprites.Count);
+            Assert.Equal(sprites, game.Sprites.Count);
             part.Damage(-60, game.Game);
             Assert.Equal(220, part.Decay);
-            Assert.Same(Controller.animationPlusTime, Sprites.Last().Animation);
+            Assert.Same(Controller.animationPlusTime, game.Sprites.Last().Animation);
         }
 
         [Fact]
@@ -92,7 +89,7 @@ namespace Danger.Tests
             Step(parts);
             Assert.False(part.IsLive);
             Assert.Equal(1, game.Get<Animation>("astronautFaces").ImageIndex);
-            Assert.All(GameFixture.Get<List<Particle>>(part, "deathParticles"), p => Assert.Contains(p, Sprites));
+            Assert.All(GameFixture.Get<List<Particle>>(part, "deathParticles"), p => Assert.Contains(p, game.Sprites));
 
             // A spent part already on the same spot: this one is dropped instead.
             Module ghost = new Module(Body, Vector2.Zero, 1);
@@ -163,14 +160,14 @@ namespace Danger.Tests
             {
                 Asteroid rock = new Asteroid(animations, new Vector2(0, -200), 1);
                 Controller.random = new Random(Enumerable.Range(0, 100).First(s => (new Random(s).Next(0, 5) > 3) == shards));
-                int projectiles = Projectiles.Count;
-                int modules = Modules.Count;
+                int projectiles = game.Projectiles.Count;
+                int modules = game.Modules.Count;
                 rock.Damage(5, game.Game);
 
                 Assert.False(rock.IsActive);
-                Assert.Equal(shards ? projectiles + 5 : projectiles, Projectiles.Count);
-                Assert.Equal(shards ? modules : modules + 1, Modules.Count);
-                Assert.All(GameFixture.Get<List<Particle>>(rock, "deathParticles"), p => Assert.Contains(p, Sprites));
+                Assert.Equal(shards ? projectiles + 5 : projectiles, game.Projectiles.Count);
+                Assert.Equal(shards ? modules : modules + 1, game.Modules.Count);
+                Assert.All(GameFixture.Get<List<Particle>>(rock, "deathParticles"), p => Assert.Contains(p, game.Sprites));
             }
         }
 
@@ -178,13 +175,13 @@ namespace Danger.Tests
         public void EnemyWaveDeathAddsTwoMoreShards()
         {
             game.Launch();
-            EnemyWave wave = game.Get<List<Hittable>>("hittables").OfType<EnemyWave>().First();
-            int projectiles = Projectiles.Count;
+            EnemyWave wave = game.Hittables.OfType<EnemyWave>().First();
+            int projectiles = game.Projectiles.Count;
             wave.Damage(100, game.Game);
 
             Assert.False(wave.IsActive);
-            Assert.Equal(projectiles + 5, Projectiles.Count);
-            Assert.Same(game.Get<Animation>("animationExplosion1"), Sprites.Last().Animation);
+            Assert.Equal(projectiles + 5, game.Projectiles.Count);
+            Assert.Same(game.Get<Animation>("animationExplosion1"), game.Sprites.Last().Animation);
         }
 
         [Fact]
