@@ -241,8 +241,16 @@ namespace Danger.Tests
             string[] lines = wrapped.Split(Environment.NewLine);
             Assert.Equal(tip + " ", string.Concat(lines));
             Assert.True(lines.Length > 1);
+            // WrapText counts each word with its space, a word moved to a new line without it, and
+            // moves the word that takes the count past the width plus one space.
             float space = Controller.fontDeath.MeasureString(" ").X;
-            Assert.All(lines.Take(lines.Length - 1), l => Assert.True(Controller.fontDeath.MeasureString(l).X <= 144 + space));
+            Func<string[], int, float> counted = (Words, Line) => Words.Select((w, j) => Controller.fontDeath.MeasureString(j == 0 && Line > 0 ? w : w + " ").X).Sum();
+            for (int l = 0; l < lines.Length - 1; l++)
+            {
+                string[] words = lines[l].TrimEnd().Split(' ');
+                Assert.True(counted(words, l) <= 144 + space);
+                Assert.True(counted(words, l) + Controller.fontDeath.MeasureString(lines[l + 1].Split(' ')[0] + " ").X > 144 + space);
+            }
             Assert.Equal("Short tip ", game.Game.WrapText("Short tip", 144));
 
             MethodInfo timeToString = typeof(Controller).GetMethod("TimeToString", BindingFlags.NonPublic | BindingFlags.Instance);
