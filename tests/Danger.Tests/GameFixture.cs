@@ -84,14 +84,21 @@ namespace Danger.Tests
         }
 
         /// <summary>
-        /// Lets a run end by itself (no input, so the parts decay), waits for the panel to return,
-        /// clears the summary and lets the music fade back, leaving the title as a first start
-        /// shows it.
+        /// Lets a run end by itself (no input, so the parts decay) and waits for the panel to return.
+        /// </summary>
+        public void EndRun()
+        {
+            for (int i = 0; i < 20000 && Get<bool>("isStarted"); i++) Frames(1);
+        }
+
+        /// <summary>
+        /// Ends the run, clears the summary and lets the music fade back, leaving the title as a
+        /// first start shows it.
         /// </summary>
         public void ToTitle()
         {
             if (Get<bool>("isPaused")) Press(Keys.Space);
-            for (int i = 0; i < 20000 && Get<bool>("isStarted"); i++) Frames(1);
+            EndRun();
             if (Controller.timeSurvived != 0) Press(Keys.Space);
             Frames(300);
         }

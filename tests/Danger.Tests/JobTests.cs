@@ -243,7 +243,7 @@ namespace Danger.Tests
         public void SpaceOnTheSummaryShowsTheTitleThenLaunches()
         {
             game.Launch();
-            for (int i = 0; i < 20000 && game.Get<bool>("isStarted"); i++) game.Frames(1);
+            game.EndRun();
             Assert.True(Controller.timeSurvived >= 120);
 
             game.Press(Keys.Space);
@@ -271,7 +271,7 @@ namespace Danger.Tests
             Assert.Equal(0.5f, main.Volume);
             Assert.Equal(0f, menu.Volume);
 
-            for (int i = 0; i < 20000 && game.Get<bool>("isStarted"); i++) game.Frames(1);
+            game.EndRun();
             game.Frames(150);
             Assert.Equal(0.25f, menu.Volume, 0.01f);
             game.Frames(200);
