@@ -1043,6 +1043,11 @@ namespace Danger
                 }
                 spaceWidth += fontDeath.MeasureString(words[i] + " ").X;
             }
+            // The same rule for the last word, which no later pass checks.
+            if (spaceWidth > MaxLength + fontDeath.MeasureString(" ").X)
+            {
+                words[words.Length - 1] = Environment.NewLine + words[words.Length - 1];
+            }
 
             for (int i = 0; i < words.Length; i++)
             {

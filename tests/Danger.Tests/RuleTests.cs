@@ -236,20 +236,29 @@ namespace Danger.Tests
         [Fact]
         public void ControllerWrapsTipsAndReadsSummaryTimes()
         {
-            string tip = game.Get<string[]>("advice")[2];
-            string wrapped = game.Game.WrapText(tip, 144);
-            string[] lines = wrapped.Split(Environment.NewLine);
-            Assert.Equal(tip + " ", string.Concat(lines));
-            Assert.True(lines.Length > 1);
+            string[] tips = game.Get<string[]>("advice");
             // WrapText counts each word with its space, a word moved to a new line without it, and
             // moves the word that takes the count past the width plus one space.
             float space = Controller.fontDeath.MeasureString(" ").X;
             Func<string[], int, float> counted = (Words, Line) => Words.Select((w, j) => Controller.fontDeath.MeasureString(j == 0 && Line > 0 ? w : w + " ").X).Sum();
-            for (int l = 0; l < lines.Length - 1; l++)
+            // The shortest start of a tip whose count passes the width, so its last word takes it past.
+            string[] start = tips[5].Split(' ');
+            int end = 1;
+            while (end < start.Length && counted(start.Take(end).ToArray(), 0) <= 144 + space)
             {
-                string[] words = lines[l].TrimEnd().Split(' ');
-                Assert.True(counted(words, l) <= 144 + space);
-                Assert.True(counted(words, l) + Controller.fontDeath.MeasureString(lines[l + 1].Split(' ')[0] + " ").X > 144 + space);
+                end++;
+            }
+            foreach (string tip in new[] { tips[2], string.Join(" ", start.Take(end)) })
+            {
+                string[] lines = game.Game.WrapText(tip, 144).Split(Environment.NewLine);
+                Assert.Equal(tip + " ", string.Concat(lines));
+                Assert.True(lines.Length > 1);
+                for (int l = 0; l < lines.Length; l++)
+                {
+                    string[] words = lines[l].TrimEnd().Split(' ');
+                    Assert.True(counted(words, l) <= 144 + space);
+                    Assert.True(l == lines.Length - 1 || counted(words, l) + Controller.fontDeath.MeasureString(lines[l + 1].Split(' ')[0] + " ").X > 144 + space);
+                }
             }
             Assert.Equal("Short tip ", game.Game.WrapText("Short tip", 144));
 
