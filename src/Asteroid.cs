@@ -179,7 +179,8 @@ namespace Danger
 
         public override void Draw(SpriteBatch SpriteBatch)
         {
-            animations[0].Update();
+            // A stopped sprite is not stepped, since speed 0 would step a frame every tick.
+            if (animations[0].ImageSpeed != 0) animations[0].Update();
             animations[0].Draw(SpriteBatch, position, Color.White, rotation, 1f, depth, false);
 
             // Frame 1 is the hit flash; once it shows, the sprite is reset to frame 0 and stopped

@@ -370,9 +370,8 @@ namespace Danger
                     Control.AddParticle(deathParticles[i]);
                 }
             }
-            // Dead modules stay clipped to the pilot, so stored particles keep following the
-            // module's position.
-            if(!isLive)
+            // Stored particles follow the module until the frame it dies, then scatter from there.
+            if(wasLive)
             {
                 for (int i = 0; i < deathParticles.Count; i++)
                 {

@@ -266,9 +266,9 @@ namespace Danger
             }
             Rectangle scaledBoundary = new Rectangle(minWidth, minHeight, (int)(System.Math.Round((0f + maxWidth - minWidth) / 32f) * 32), maxHeight - minHeight);
             // Halves the scale until the preview fits half the target area, e.g. a 320-high ship
-            // gives 10 * 16 = 160 > 100 for a 200-high area, then 160 / 32 * 8 = 40 fits at size
-            // 8.
-            while (scaledBoundary.Height / 32f * size > Rectangle.Height / 2f || scaledBoundary.Width / 32f * size > Rectangle.Width / 2f)
+            // gives 10 * 16 = 160 > 100 for a 200-high area, then the halved 160 / 32 * 16 = 80
+            // fits at size 8.
+            while (scaledBoundary.Height / 32f * 16 > Rectangle.Height / 2f || scaledBoundary.Width / 32f * 16 > Rectangle.Width / 2f)
             {
                 scaledBoundary.Height = scaledBoundary.Height / 2;
                 scaledBoundary.Width = scaledBoundary.Width / 2;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -146,6 +147,17 @@ namespace Danger.Tests
             Assert.DoesNotContain(enemy, game.Hittables);
             Assert.Equal(1, Controller.enemiesKilled);
             Assert.Equal(projectiles + 3, game.Projectiles.Count); // three orbs
+
+            // An asteroid that a shot does not destroy shows its hit frame for one draw only.
+            Asteroid rock = game.Hittables.OfType<Asteroid>().First();
+            Animation[] rockAnimations = GameFixture.Get<Animation[]>(rock, "animations");
+            FrameRecorder frames = new FrameRecorder(rockAnimations[0]);
+            rockAnimations[0] = frames;
+            game.Frames(1, true);
+            game.Game.AddProjectile(new Projectile(new[] { turret[3], turret[4] }, rock.Position, Vector2.Zero, 2));
+            game.Frames(3, true);
+            Assert.True(rock.IsActive);
+            Assert.Equal(new[] { 0, 1, 0, 0 }, frames.Drawn);
         }
 
         [Fact]
@@ -191,6 +203,8 @@ namespace Danger.Tests
             Module broken = game.Modules.First(m => !m.IsLive);
             Assert.Equal(1, Face.ImageIndex);
             Assert.All(GameFixture.Get<List<Particle>>(broken, "deathParticles"), p => Assert.Contains(p, game.Sprites));
+            game.Frames(30);
+            Assert.Contains(GameFixture.Get<List<Particle>>(broken, "deathParticles"), p => Vector2.Distance(p.Position, broken.Position) > 10);
         }
 
         [Fact]
@@ -237,6 +251,24 @@ namespace Danger.Tests
             Assert.Equal(368f, game.Get<float>("swipePosition"));
             Assert.Equal(survived, Controller.timeSurvived);
             game.Frames(1, true); // the summary
+
+            // A ship six parts tall is previewed at 4 px a part, inside half the 80-px box.
+            List<Module> tall = Enumerable.Range(0, 6).Select(k => new Module(game.Get<Animation[]>("bodyAnimations"), new Vector2(0, 32 * k), 100)).ToList();
+            tall.ForEach(m => m.Update(game.Game, game.Get<Camera>("camera"), tall, new List<Hittable>(), Pilot));
+            GraphicsDevice device = game.Game.GraphicsDevice;
+            using (RenderTarget2D target = new RenderTarget2D(device, 80, 80))
+            using (SpriteBatch batch = new SpriteBatch(device))
+            {
+                device.SetRenderTarget(target);
+                device.Clear(Color.Black);
+                batch.Begin();
+                Pilot.DrawShip(batch, tall, Vector2.Zero, new Rectangle(0, 0, 80, 80), 0);
+                batch.End();
+                device.SetRenderTarget(null);
+                Color[] pixels = new Color[80 * 80];
+                target.GetData(pixels);
+                Assert.Equal(6 * 4 * 4, pixels.Count(c => c == Color.White));
+            }
         }
 
         [Fact]
@@ -279,6 +311,24 @@ namespace Danger.Tests
             Assert.Equal(0f, main.Volume);
             Assert.True(main.IsLooped && menu.IsLooped);
             Assert.Equal(SoundState.Playing, main.State);
+        }
+    }
+
+    /// <summary>
+    /// Records the frame that each draw would show, in place of drawing it.
+    /// </summary>
+    class FrameRecorder : Animation
+    {
+        public List<int> Drawn = new List<int>();
+
+        public FrameRecorder(Animation Source)
+            : base(Source.Texture, Vector2.Zero, Source.TileWidth, Source.TileHeight, Source.StripWidth, Source.TileHeight, 0, false)
+        {
+        }
+
+        public override void Draw(SpriteBatch SpriteBatch, Vector2 Position, Color Colour, float Rotation, float Scale, float Depth, bool IsMirrored)
+        {
+            Drawn.Add(imageIndex);
         }
     }
 }
