@@ -63,11 +63,13 @@ namespace Danger
             if (animations[0].TileHeight == 64)
             {
                 splitMask = Controller.breakMaskMedium;
+                clippedTexture.Dispose();
                 clippedTexture = ClipTexture(animations[0].Texture, new Rectangle(0, 0, 64, 64));
             }
             else if (animations[0].TileHeight == 128)
             {
                 splitMask = Controller.breakMaskLarge;
+                clippedTexture.Dispose();
                 clippedTexture = ClipTexture(animations[0].Texture, new Rectangle(0, 0, 128, 128));
             }
 
@@ -78,6 +80,7 @@ namespace Danger
 
             splitMask.GetData<Color>(maskColorData);
             clippedTexture.GetData<Color>(textureColorData);
+            clippedTexture.Dispose();
 
             deathParticles = new List<Particle>();
 

@@ -548,9 +548,11 @@ namespace Danger
                         modules[i].Update(this, camera, modules, hittables, pilot);
                         if (!modules[i].IsActive)
                         {
-                            // Removal happens in place while indexing forward. The same pattern is
-                            // used for projectiles, hittables and sprites below.
+                            // Removal happens in place, and the index steps back so the next one
+                            // is not skipped. The same pattern is used for projectiles, hittables
+                            // and sprites below.
                             modules.RemoveAt(i);
+                            i--;
                         }
                     }
 
@@ -563,6 +565,7 @@ namespace Danger
                         if (projectiles[i].Rectangle.Bottom < camera.Position.Y - screenHeight / 2) //If a projectile is off screen.
                         {
                             projectiles.RemoveAt(i);
+                            i--;
                         }
                         else
                         {
@@ -570,6 +573,7 @@ namespace Danger
                             {
                                 projectiles[i].Destroy(this);
                                 projectiles.RemoveAt(i);
+                                i--;
                             }
                         }
                     }
@@ -589,6 +593,7 @@ namespace Danger
                             }
 
                             hittables.RemoveAt(i);
+                            i--;
                         }
                     }
                     for (int i = 0; i < sprites.Count; i++) //Updates all random sprites.
@@ -598,6 +603,7 @@ namespace Danger
                         if (!sprites[i].IsActive)
                         {
                             sprites.RemoveAt(i);
+                            i--;
                         }
                     }
 
@@ -827,8 +833,9 @@ namespace Danger
                 // and always positive from difficulty 12 on. When positive, each column holds r
                 // enemies 64 apart; otherwise it holds one.
                 int r = difficulty - random.Next(0, 12); //Affects the number of enemies in the wave (i*r)
+                int columns = random.Next(1, 4);
 
-                for (int i = 0; i < random.Next(1, 4); i++)
+                for (int i = 0; i < columns; i++)
                 {
                     if (r > 0)
                     {

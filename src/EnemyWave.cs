@@ -42,7 +42,9 @@ namespace Danger
             // descent.
             position.Y += speed;
             //The animation used is based of off arbitrary numbers, if the enemie seems to try the animation a bit early or late, just give or lose a few pixels
-            if (position.X > (float)Math.Sin(position.Y) * (Controller.screenWidth / 2f * 0.8f) + 1)
+            // A pending hit flash is kept until it is drawn.
+            if (animationIndex == 6) { }
+            else if (position.X > (float)Math.Sin(position.Y) * (Controller.screenWidth / 2f * 0.8f) + 1)
                 animationIndex = 4;
             else if (position.X < (float)Math.Sin(position.Y) * (Controller.screenWidth / 2f * 0.8f) - 1)
                 animationIndex = 5;
@@ -66,10 +68,10 @@ namespace Danger
 
         public override void Damage(int Power, Controller Control)
         {
-            animationIndex = 6;
             // The base Damage also spawns three shards and an explosion from slot 3, so two more
-            // are added here.
+            // are added here. It sets its own flash slot 4, so slot 6 is set after it.
             base.Damage(Power, Control);
+            animationIndex = 6;
 
             if (decay <= 0)
             {

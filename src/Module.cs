@@ -90,6 +90,7 @@ namespace Danger
             Color[] bodyColors = new Color[Controller.breakMask.Width * Controller.breakMask.Height];
             Controller.breakMask.GetData<Color>(breakColors);
             bodyTexture.GetData<Color>(bodyColors);
+            bodyTexture.Dispose();
 
             deathParticles = new List<Particle>();
 

@@ -189,11 +189,16 @@ namespace Danger
                 friction = 0.0125f;
                 isActive = false;
             }
-            if ((toVelocity - velocity).Length() > 0)
+            if ((toVelocity - velocity).Length() > friction)
             {
                 // Velocity steps toward toVelocity by at most friction each update, giving
                 // acceleration and braking instead of instant changes.
                 velocity += Vector2.Normalize(toVelocity - velocity) * friction;
+            }
+            else
+            {
+                // Within one step, velocity settles on toVelocity instead of overshooting it.
+                velocity = toVelocity;
             }
             // Snaps tiny leftover velocity to zero so the stepping above cannot oscillate around a
             // stop.

@@ -75,7 +75,7 @@ namespace Danger
         {
             animations[1].ImageIndex = 0;
             Particle particle = new Particle(animations[1], position + new Vector2(Controller.random.Next(-4, 4), Controller.random.Next(-4, 4)), depth - 0.01f,
-                animations[1].ImageSpeed * (animations[1].StripWidth / animations[1].TileHeight));
+                animations[1].ImageSpeed * (animations[1].StripWidth / animations[1].TileWidth));
             Control.AddParticle(particle);
             // Only powers 1 and 2 have an impact sound.
             if (power == 2) Controller.soundEffects["Hit1"].Play(1.0f, 0f, 0f);

@@ -84,7 +84,7 @@ namespace Danger.Tests
         [Fact]
         public void FireShootsFromTurretsThenFromThePilot()
         {
-            game.Launch(2); // a run whose cockpit outlives the turrets
+            game.Launch(3); // a run whose cockpit outlives the turrets
             game.Frames(20);
 
             List<Projectile> old = game.Projectiles.ToList();
