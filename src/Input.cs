@@ -9,7 +9,7 @@ namespace Danger
     /// </summary>
     public class Input
     {
-        private const Keys KEY_FIRE_GRAPPLE = Keys.X;
+        private const Keys KEY_FIRE = Keys.X;
         private const Keys KEY_FLIP = Keys.F;
         private const Keys KEY_TOGGLE_MAP = Keys.A;
         private const Keys KEY_SELF_DESTRUCT = Keys.S;
@@ -21,7 +21,7 @@ namespace Danger
         private const Keys KEY_RETRACT = Keys.C;
         private const Keys KEY_PAUSE = Keys.Space;
         /// <summary>
-        /// The back key is the same key as fire grapple, so one keyboard press reports both
+        /// The back key is the same key as fire, so one keyboard press reports both
         /// PressBack and PressFire.
         /// </summary>
         private const Keys KEY_BACK = Keys.X;
@@ -29,7 +29,7 @@ namespace Danger
         /// The right trigger counts as held only at 0.9 or more. Moving from 0.85 to 0.92 gives one
         /// PressFire, and dropping back below 0.9 gives one ReleaseFire.
         /// </summary>
-        private const float grappleThreshold = 0.9f;
+        private const float fireThreshold = 0.9f;
         /// <summary>
         /// The stick counts as a direction once it moves more than 0.015 from centre on that axis.
         /// Diagonals can report two directions at once.
@@ -61,8 +61,8 @@ namespace Danger
         {
             get
             {
-                return (keys.IsKeyDown(KEY_FIRE_GRAPPLE) && !oldKeys.IsKeyDown(KEY_FIRE_GRAPPLE))
-                       || (pad.Triggers.Right >= grappleThreshold && oldPad.Triggers.Right < grappleThreshold);
+                return (keys.IsKeyDown(KEY_FIRE) && !oldKeys.IsKeyDown(KEY_FIRE))
+                       || (pad.Triggers.Right >= fireThreshold && oldPad.Triggers.Right < fireThreshold);
             }
         }
 
@@ -70,7 +70,7 @@ namespace Danger
         {
             get
             {
-                return keys.IsKeyDown(KEY_FIRE_GRAPPLE) || (pad.Triggers.Right >= grappleThreshold);
+                return keys.IsKeyDown(KEY_FIRE) || (pad.Triggers.Right >= fireThreshold);
             }
         }
 
@@ -80,8 +80,8 @@ namespace Danger
             {
                 // The keyboard half and the trigger half are checked on their own, so releasing
                 // the key while the trigger stays held still reports a release.
-                return (!keys.IsKeyDown(KEY_FIRE_GRAPPLE) && oldKeys.IsKeyDown(KEY_FIRE_GRAPPLE))
-                    || pad.Triggers.Right < grappleThreshold && oldPad.Triggers.Right >= grappleThreshold;
+                return (!keys.IsKeyDown(KEY_FIRE) && oldKeys.IsKeyDown(KEY_FIRE))
+                    || pad.Triggers.Right < fireThreshold && oldPad.Triggers.Right >= fireThreshold;
             }
         }
 
