@@ -252,13 +252,12 @@ namespace Danger
             pilot = new Pilot(playerAnimations, Vector2.Zero);
 
             Texture2D projectile0 = Content.Load<Texture2D>("Projectiles/Projectile0");
-            Texture2D projectile1b = Content.Load<Texture2D>("Projectiles/Projectile1");
             Texture2D projectile2 = Content.Load<Texture2D>("Projectiles/Projectile2");
 
             animationProjectile0 = new Animation(projectile0, new Vector2(projectile0.Width / 8, 0),
                 projectile0.Width / 4, projectile0.Height, projectile0.Width, projectile0.Height, 2, true);
-            animationProjectile1 = new Animation(projectile1b, new Vector2(projectile1b.Width / 8, 0), 
-                projectile1b.Width, projectile1b.Height, projectile1b.Width, projectile1b.Height, 2, true);
+            animationProjectile1 = new Animation(projectile1, new Vector2(projectile1.Width / 8, 0), 
+                projectile1.Width, projectile1.Height, projectile1.Width, projectile1.Height, 2, true);
             animationProjectile2 = new Animation(projectile2, new Vector2(projectile2.Height / 2f),
                 projectile2.Height, projectile2.Height, projectile2.Width, projectile2.Height, 8, true);
 
