@@ -500,7 +500,7 @@ namespace Danger
                 if (bgmMenu.Volume < 0.5f)
                 {
                     bgmMain.Volume = 0.5f - bgmMenu.Volume;
-                    bgmMenu.Volume += 1 / 60f / 10;
+                    bgmMenu.Volume += 1f / Global.FPS / 10;
                 }
                 else
                 {
@@ -516,7 +516,7 @@ namespace Danger
                 if (bgmMain.Volume < 0.5f)
                 {
                     bgmMenu.Volume = 0.5f - bgmMain.Volume;
-                    bgmMain.Volume += 1 / 60f / 10;
+                    bgmMain.Volume += 1f / Global.FPS / 10;
                 }
                 else
                 {
@@ -684,7 +684,7 @@ namespace Danger
             difficultyTimer++;
             // 30 * 60 = 1800 frames, 30 seconds at 60 updates per second, for each difficulty
             // step. Difficulty has no upper limit.
-            if (difficultyTimer > 30 * 60)
+            if (difficultyTimer > 30 * Global.FPS)
             {
                 difficulty++;
                 difficultyTimer = 0;

@@ -125,7 +125,7 @@ namespace Danger
                     newColors[k] = particleTextures[i, k];
                 }
                 newTexture.SetData<Color>(newColors);
-                deathParticles.Add(new Particle(new Animation(newTexture, Vector2.Zero, newTexture.Width, newTexture.Height, newTexture.Width, newTexture.Height, 0, false), position, depth - 0.2f, 20 * 60));
+                deathParticles.Add(new Particle(new Animation(newTexture, Vector2.Zero, newTexture.Width, newTexture.Height, newTexture.Width, newTexture.Height, 0, false), position, depth - 0.2f, 20 * Global.FPS));
             }
         }
 

@@ -22,7 +22,7 @@ namespace Danger
             fireTime = Global.FPS / 6;
 
             // Adds the turret sprite itself as an extra death particle.
-            deathParticles.Add(new Particle(animations[2], position, depth - 0.2f, 20 * 60));
+            deathParticles.Add(new Particle(animations[2], position, depth - 0.2f, 20 * Global.FPS));
         }
 
         public ModuleTurret(Animation[] Animations, Vector2 Position, Vector2 Velocity, int Decay, int Type)
@@ -31,7 +31,7 @@ namespace Danger
             timer = 0;
             fireTime = Global.FPS / 6;
 
-            deathParticles.Add(new Particle(animations[2], position, depth - 0.2f, 20 * 60));
+            deathParticles.Add(new Particle(animations[2], position, depth - 0.2f, 20 * Global.FPS));
         }
 
         public override void Update(Controller Control, Camera Camera, List<Module> Modules, List<Hittable> Hittables, Pilot Pilot)
