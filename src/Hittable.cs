@@ -56,10 +56,10 @@ namespace Danger
             collisionRectangle = new Rectangle((int)position.X, (int)position.Y, collisionRectangle.Width, collisionRectangle.Height);
         }
 
-        public virtual void Update(List<Hittable> Hittable)
+        public virtual void Update(List<Hittable> Hittables)
         {
             collisionRectangle = new Rectangle((int)position.X, (int)position.Y, collisionRectangle.Width, collisionRectangle.Height);
-            CheckHittables(Hittable);
+            CheckHittables(Hittables);
         }
 
         public virtual void CheckHittables(List<Hittable> Hittables)
