@@ -175,7 +175,7 @@ namespace Danger
                 Rectangle spriteRectangle = new Rectangle(sprites[imageIndex].X + (int)tilePosition.X, sprites[imageIndex].Y + (int)tilePosition.Y, sprites[imageIndex].Width, sprites[imageIndex].Height);
                 // origin is measured in tile pixels and is the pivot for rotation and scale;
                 // mirroring flips only horizontally.
-                SpriteBatch.Draw(texture, Position, spriteRectangle, Colour, Rotation, new Vector2(origin.X, origin.Y), Scale, spriteEffects, Depth);
+                SpriteBatch.Draw(texture, Position, spriteRectangle, Colour, Rotation, origin, Scale, spriteEffects, Depth);
             }
         }
 
@@ -188,7 +188,7 @@ namespace Danger
             if (IsMirrored) spriteEffects = SpriteEffects.FlipHorizontally;
 
             Rectangle spriteRectangle = new Rectangle(sprites[imageIndex].X + (int)tilePosition.X, sprites[imageIndex].Y + (int)tilePosition.Y, sprites[imageIndex].Width, sprites[imageIndex].Height);
-            SpriteBatch.Draw(texture, Position, spriteRectangle, Colour, Rotation, new Vector2(origin.X, origin.Y), Scale, spriteEffects, Depth);
+            SpriteBatch.Draw(texture, Position, spriteRectangle, Colour, Rotation, origin, Scale, spriteEffects, Depth);
         }
     }
 }

@@ -40,10 +40,7 @@ namespace Danger
             animations = Animations;
             rotation = Controller.random.Next(0, 360) / 100 * MathHelper.Pi;
             rotationSpeed = Controller.random.Next(-360, 360) / 100 * MathHelper.Pi / 90;
-            velocity = Vector2.Zero;
             depth = 0.21f;
-            // This overwrites the zero velocity set just above; the overload differs from the
-            // first only by starting with motion.
             velocity = Velocity;
 
             collisionRectangle = new Rectangle((int)position.X, (int)position.Y, (int)(animations[0].TileWidth * 0.75f), (int)(animations[0].TileHeight * 0.75f));

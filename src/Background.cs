@@ -25,7 +25,7 @@ namespace Danger
         }
 
         public Background(Color BackgroundColour)
-            : base(new Animation((Texture2D)null, Vector2.Zero, 1, 1, 1, 1, 0, false), Vector2.Zero, 0, 2)
+            : base(new Animation(null, Vector2.Zero, 1, 1, 1, 1, 0, false), Vector2.Zero, 0, 2)
         {
             isVisible = false;
         }
@@ -43,7 +43,7 @@ namespace Danger
         {
             if (isVisible)
             {
-                Vector2 roundedPosition = new Vector2((float)(int)Math.Round(CameraPosition.X), (float)(int)Math.Round(CameraPosition.Y));
+                Vector2 roundedPosition = new Vector2((int)Math.Round(CameraPosition.X), (int)Math.Round(CameraPosition.Y));
                 Vector2 differenceInMovement = this.position - roundedPosition;
                 // A scalar of 0 keeps the layer at its own position; 1 pulls it fully onto the
                 // rounded camera position.
@@ -51,7 +51,7 @@ namespace Danger
 
                 // Rounding to whole pixels keeps layers from shimmering between texels while the
                 // camera moves.
-                Vector2 newPosition = new Vector2((float)(int)Math.Round(this.position.X - differenceInMovement.X), (float)(int)Math.Round(this.position.Y - differenceInMovement.Y));
+                Vector2 newPosition = new Vector2((int)Math.Round(this.position.X - differenceInMovement.X), (int)Math.Round(this.position.Y - differenceInMovement.Y));
 
                 // Fog of zero or below means no dimming.
                 float newFog = 1f;
