@@ -298,7 +298,7 @@ namespace Danger
             modules.Add(new ModuleTurret(turretAnimations, new Vector2(-32, 32), 2400));
             modules.Add(new ModuleTurret(turretAnimations, new Vector2(32, 32), 2400));
 
-            //Backgronugs
+            //Backgrounds
             Texture2D background0 = Content.Load<Texture2D>("Backgrounds/BackgroundSpace");
             Texture2D background1 = Content.Load<Texture2D>("Backgrounds/Nebula0");
             Texture2D background2 = Content.Load<Texture2D>("Backgrounds/Nebula1");
@@ -308,18 +308,18 @@ namespace Danger
             Texture2D background6 = Content.Load<Texture2D>("Backgrounds/Nebula5");
             Texture2D background7 = Content.Load<Texture2D>("Backgrounds/Nebula6");
             Texture2D background8 = Content.Load<Texture2D>("Backgrounds/Nebula7");
-            Texture2D background10 = Content.Load<Texture2D>("Backgrounds/Nebula8");
-            Texture2D background11 = Content.Load<Texture2D>("Backgrounds/Nebula9");
-            Texture2D background12 = Content.Load<Texture2D>("Backgrounds/Nebula10");
-            Texture2D background13 = Content.Load<Texture2D>("Backgrounds/Nebula11");
-            Texture2D background14 = Content.Load<Texture2D>("Backgrounds/Nebula12");
-            Texture2D background15 = Content.Load<Texture2D>("Backgrounds/Nebula13");
-            Texture2D background16 = Content.Load<Texture2D>("Backgrounds/Nebula14");
-            Texture2D background17 = Content.Load<Texture2D>("Backgrounds/Nebula15");
-            Texture2D background18 = Content.Load<Texture2D>("Backgrounds/Nebula16");
-            Texture2D background19 = Content.Load<Texture2D>("Backgrounds/Nebula17");
-            Texture2D background20 = Content.Load<Texture2D>("Backgrounds/Nebula18");
-            Texture2D background21 = Content.Load<Texture2D>("Backgrounds/Nebula19");
+            Texture2D background9 = Content.Load<Texture2D>("Backgrounds/Nebula8");
+            Texture2D background10 = Content.Load<Texture2D>("Backgrounds/Nebula9");
+            Texture2D background11 = Content.Load<Texture2D>("Backgrounds/Nebula10");
+            Texture2D background12 = Content.Load<Texture2D>("Backgrounds/Nebula11");
+            Texture2D background13 = Content.Load<Texture2D>("Backgrounds/Nebula12");
+            Texture2D background14 = Content.Load<Texture2D>("Backgrounds/Nebula13");
+            Texture2D background15 = Content.Load<Texture2D>("Backgrounds/Nebula14");
+            Texture2D background16 = Content.Load<Texture2D>("Backgrounds/Nebula15");
+            Texture2D background17 = Content.Load<Texture2D>("Backgrounds/Nebula16");
+            Texture2D background18 = Content.Load<Texture2D>("Backgrounds/Nebula17");
+            Texture2D background19 = Content.Load<Texture2D>("Backgrounds/Nebula18");
+            Texture2D background20 = Content.Load<Texture2D>("Backgrounds/Nebula19");
 
             backgroundAnimations = new Animation[]{ new Animation(background0, Vector2.Zero, background0.Width, background0.Height, background0.Width, background0.Height, 0, false),
                                                     new Animation(background1, Vector2.Zero, background1.Width, background1.Height, background1.Width, background1.Height, 0, false),
@@ -330,6 +330,7 @@ namespace Danger
                                                     new Animation(background6, Vector2.Zero, background6.Width, background6.Height, background6.Width, background6.Height, 0, false),
                                                     new Animation(background7, Vector2.Zero, background7.Width, background7.Height, background7.Width, background7.Height, 0, false),
                                                     new Animation(background8, Vector2.Zero, background8.Width, background8.Height, background8.Width, background8.Height, 0, false),
+                                                    new Animation(background9, Vector2.Zero, background9.Width, background9.Height, background9.Width, background9.Height, 0, false),
                                                     new Animation(background10, Vector2.Zero, background10.Width, background10.Height, background10.Width, background10.Height, 0, false),
                                                     new Animation(background11, Vector2.Zero, background11.Width, background11.Height, background11.Width, background11.Height, 0, false),
                                                     new Animation(background12, Vector2.Zero, background12.Width, background12.Height, background12.Width, background12.Height, 0, false),
@@ -340,8 +341,7 @@ namespace Danger
                                                     new Animation(background17, Vector2.Zero, background17.Width, background17.Height, background17.Width, background17.Height, 0, false),
                                                     new Animation(background18, Vector2.Zero, background18.Width, background18.Height, background18.Width, background18.Height, 0, false),
                                                     new Animation(background19, Vector2.Zero, background19.Width, background19.Height, background19.Width, background19.Height, 0, false),
-                                                    new Animation(background20, Vector2.Zero, background20.Width, background20.Height, background20.Width, background20.Height, 0, false),
-                                                    new Animation(background21, Vector2.Zero, background21.Width, background21.Height, background21.Width, background21.Height, 0, false)};
+                                                    new Animation(background20, Vector2.Zero, background20.Width, background20.Height, background20.Width, background20.Height, 0, false)};
             //Backgrounds
             sprites.Add(new Background(backgroundAnimations[0], Vector2.Zero, 1f, 0, Color.White));
             // Four star-field tiles are placed in a 2×2 grid, each offset by TileWidth. The grid
