@@ -10,7 +10,7 @@ using Xunit;
 namespace Danger.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on, grouped by class, on the game's own loaded parts.
+    /// The rules that play rests on, grouped by class, on the game's own loaded parts.
     /// </summary>
     [Collection("Game")]
     public class RuleTests

@@ -10,14 +10,14 @@ using Xunit;
 namespace Danger.Tests
 {
     /// <summary>
-    /// One test for each job in shared/jobs.md, driven through the real Controller.
+    /// One test for each thing the game does in play, driven through the real Controller.
     /// </summary>
     [Collection("Game")]
-    public class JobTests
+    public class PlayTests
     {
         readonly GameFixture game;
 
-        public JobTests(GameFixture Fixture)
+        public PlayTests(GameFixture Fixture)
         {
             game = Fixture;
         }
